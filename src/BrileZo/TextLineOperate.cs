@@ -55,8 +55,12 @@ namespace BrileZo
         }
         public override void InitUI()
         {
-
-
+            m_CtrcontextMenuwall = new ContextMenuStrip();
+            m_CtrTextLineDraw = new ToolStripMenuItem("尺寸线绘制", null, TextLineDraw_Click);
+            m_CtrDel = new ToolStripMenuItem("删除", null, Del_Click);
+            m_CtrProperty = new ToolStripMenuItem("属性", null, m_CtrProperty_Click);
+            m_CtrcontextMenuwall.Items.AddRange(new ToolStripItem[] { m_CtrTextLineDraw, m_CtrDel, m_CtrProperty });
+            m_scene.m_drawpanel.ContextMenuStrip = m_CtrcontextMenuwall;
         }
 
 
@@ -76,6 +80,7 @@ namespace BrileZo
 
         private void TextLineDraw_Click(object sender, System.EventArgs e)
         {
+            m_scene.setcuroperate(m_name);
             this.setCreateState(TEXTLINE_CREATE_STATE.TEXTLINE_CREATE_FIRST);
         }
 
@@ -215,6 +220,8 @@ namespace BrileZo
                 {
                     item.clearTextLine();
                 }
+                redraw();
+                FinishCreate();
             }
         }
 

@@ -198,7 +198,7 @@ namespace BrileZo
                 path1ps[3] = new PointF(m_dimend1Pt.X + w, m_dimend1Pt.Y + w);
                 path3.AddLines(path1ps);
                 Region region3 = new Region(path3);
-                if (region1.IsVisible(p) || region2.IsVisible(p) || region3.IsVisible(p))
+                if (path1.IsVisible(p) || path2.IsVisible(p) || path3.IsVisible(p))
                 {
                     hit.m_hitstate = HIT_STATE.HIT_SIDE;
                     hit.m_hitobject = this;
@@ -254,6 +254,7 @@ namespace BrileZo
             #region 32
             if (g == null)
                 return;
+            m_g = g;
 
             if (m_distance == 0)
             {
