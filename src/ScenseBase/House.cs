@@ -41,15 +41,26 @@ namespace ScenseBase
             m_objlist.Remove(o);
         }
 
-        // 所有墙的外框
-        public RectangleF CalAllWallRect()
+        private static RectangleF UnionRect(List<DrawObject> objs)
         {
             RectangleF rect = RectangleF.Empty;
-            foreach (DrawObject o in getWallList(true))
+            foreach (DrawObject o in objs)
             {
                 rect = rect.IsEmpty ? o.getRect() : RectangleF.Union(rect, o.getRect());
             }
             return rect;
+        }
+
+        // 所有墙的外框
+        public RectangleF CalAllWallRect()
+        {
+            return UnionRect(getWallList(true));
+        }
+
+        // 所有对象的外框
+        public override RectangleF getRect()
+        {
+            return UnionRect(m_objlist);
         }
 
         // 先画墙，再画尺寸线

@@ -206,11 +206,7 @@ namespace ScenseBase
         // 视图显示整个户型
         public void zoomall()
         {
-            RectangleF rect = RectangleF.Empty;
-            foreach (DrawObject o in m_curhouse.m_objlist)
-            {
-                rect = rect.IsEmpty ? o.getRect() : RectangleF.Union(rect, o.getRect());
-            }
+            RectangleF rect = m_curhouse.getRect();
             Size sz = m_drawpanel.ClientSize;
             if (rect.IsEmpty || sz.Width < 10 || sz.Height < 10)
                 return;
