@@ -207,7 +207,13 @@ namespace BrileZo
             }
             else if (strcommand == "autodimall")
             {
-                VALLELIA_AutoGenLineText();
+                House h = m_scene.getcurhouse();
+                foreach (House item in m_scene.getObjList("house"))
+                {
+                    m_scene.setcurhouse(item);
+                    VALLELIA_AutoGenLineText();
+                }
+                m_scene.setcurhouse(h);
             }
             else if (strcommand == "createtextline")
             {

@@ -110,6 +110,11 @@ namespace ScenseBase
             return m_curhouse;
         }
 
+        public void setcurhouse(House h)
+        {
+            m_curhouse = h;
+        }
+
         public List<DrawObject> getObjList(string classname)
         {
             return m_objlist.FindAll(o => o.ClassName == classname);

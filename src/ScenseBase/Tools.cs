@@ -25,7 +25,7 @@ namespace ScenseBase
             return Math.Sqrt(dx * dx + dy * dy);
         }
 
-        // p 到直线 ab 的垂足，bLine 为 true 时是无限长直线
+        // p 到直线 ab 的垂足，bLine 为 true 时是无限长直线，否则是线段 ab 上的最近点
         public static PointH GetClosePt(PointF a, PointF b, PointF p, bool bLine)
         {
             double dx = b.X - a.X;
@@ -34,6 +34,8 @@ namespace ScenseBase
             if (len2 == 0)
                 return new PointH(a.X, a.Y);
             double t = ((p.X - a.X) * dx + (p.Y - a.Y) * dy) / len2;
+            if (!bLine)
+                t = Math.Max(0, Math.Min(1, t));
             return new PointH((float)(a.X + t * dx), (float)(a.Y + t * dy));
         }
 

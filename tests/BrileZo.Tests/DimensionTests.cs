@@ -367,6 +367,7 @@ namespace BrileZo.Tests
             Assert.Equal(Math.PI, CalTool.Get2LineAngle(o, new PointH(10, 0), o, new PointH(-10, 0)), 4);
             Assert.Equal(0, CalTool.Get2LineAngle(o, new PointH(10, 0), new PointH(5, 5), new PointH(20, 5)), 4);
             AssertPt(20, 0, CalTool.GetClosePt(o, new PointH(10, 0), new PointH(20, 7), true));
+            AssertPt(10, 0, CalTool.GetClosePt(o, new PointH(10, 0), new PointH(20, 7), false));
             Assert.Equal(7, CalTool.GetLengthPtToLine(o, new PointH(10, 0), new PointF(20, -7)), 4);
 
             PointH p = new PointH(30, 100);
