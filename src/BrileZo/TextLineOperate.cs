@@ -203,7 +203,7 @@ namespace BrileZo
         {
             if (strcommand == "autodim")
             {
-                VALLELIA_AutoGenLineText();
+                AutoGenClearLineText();
             }
             else if (strcommand == "autodimall")
             {
@@ -211,7 +211,7 @@ namespace BrileZo
                 foreach (House item in m_scene.getObjList("house"))
                 {
                     m_scene.setcurhouse(item);
-                    VALLELIA_AutoGenLineText();
+                    AutoGenClearLineText();
                 }
                 m_scene.setcurhouse(h);
             }
@@ -470,7 +470,7 @@ namespace BrileZo
         {
         }
 
-        public void VALLELIA_AutoGenLineText()
+        public void AutoGenClearLineText()
         {
             AutoGenLineTextNeiQiang(m_scene.getcurhouse());
         }
@@ -491,7 +491,7 @@ namespace BrileZo
             foreach (DrawObject o in hcurhouse.getWallList(true))
             {
                 Wall wall = o as Wall;
-                wall.VALLELIA_CalWallMinLength();
+                wall.CalWallMinLength();
 
                 if (wall.getStartpoint().Y == wall.getEndpoint().Y)
                 {
@@ -514,22 +514,22 @@ namespace BrileZo
                 {
                     if (hor.getStartpoint().X < hor.getEndpoint().X)
                     {
-                        DrawDim(new PointH(hor.Get_VALLELIAInStart().X, bigbox.Top - dist), new PointH(hor.Get_VALLELIAInEnd().X, bigbox.Top - dist), negleftup, ups);
+                        DrawDim(new PointH(hor.Get_ClearStart().X, bigbox.Top - dist), new PointH(hor.Get_ClearEnd().X, bigbox.Top - dist), negleftup, ups);
                     }
                     else
                     {
-                        DrawDim(new PointH(hor.Get_VALLELIAInEnd().X, bigbox.Top - dist), new PointH(hor.Get_VALLELIAInStart().X, bigbox.Top - dist), negleftup, ups);
+                        DrawDim(new PointH(hor.Get_ClearEnd().X, bigbox.Top - dist), new PointH(hor.Get_ClearStart().X, bigbox.Top - dist), negleftup, ups);
                     }
                 }
                 else
                 {
                     if (hor.getStartpoint().X < hor.getEndpoint().X)
                     {
-                        DrawDim(new PointH(hor.Get_VALLELIAInStart().X, bigbox.Bottom + dist), new PointH(hor.Get_VALLELIAInEnd().X, bigbox.Bottom + dist), posrightdown, downs);
+                        DrawDim(new PointH(hor.Get_ClearStart().X, bigbox.Bottom + dist), new PointH(hor.Get_ClearEnd().X, bigbox.Bottom + dist), posrightdown, downs);
                     }
                     else
                     {
-                        DrawDim(new PointH(hor.Get_VALLELIAInEnd().X, bigbox.Bottom + dist), new PointH(hor.Get_VALLELIAInStart().X, bigbox.Bottom + dist), posrightdown, downs);
+                        DrawDim(new PointH(hor.Get_ClearEnd().X, bigbox.Bottom + dist), new PointH(hor.Get_ClearStart().X, bigbox.Bottom + dist), posrightdown, downs);
                     }
                 }
             }
@@ -539,22 +539,22 @@ namespace BrileZo
                 {
                     if (ver.getStartpoint().Y > ver.getEndpoint().Y)
                     {
-                        DrawDim(new PointH(bigbox.Left - dist, ver.Get_VALLELIAInStart().Y), new PointH(bigbox.Left - dist, ver.Get_VALLELIAInEnd().Y), negleftup, lefts);
+                        DrawDim(new PointH(bigbox.Left - dist, ver.Get_ClearStart().Y), new PointH(bigbox.Left - dist, ver.Get_ClearEnd().Y), negleftup, lefts);
                     }
                     else
                     {
-                        DrawDim(new PointH(bigbox.Left - dist, ver.Get_VALLELIAInEnd().Y), new PointH(bigbox.Left - dist, ver.Get_VALLELIAInStart().Y), negleftup, lefts);
+                        DrawDim(new PointH(bigbox.Left - dist, ver.Get_ClearEnd().Y), new PointH(bigbox.Left - dist, ver.Get_ClearStart().Y), negleftup, lefts);
                     }
                 }
                 else
                 {
                     if (ver.getStartpoint().Y < ver.getEndpoint().Y)
                     {
-                        DrawDim(new PointH(bigbox.Right + dist, ver.Get_VALLELIAInStart().Y), new PointH(bigbox.Right + dist, ver.Get_VALLELIAInEnd().Y), posrightdown, rights);
+                        DrawDim(new PointH(bigbox.Right + dist, ver.Get_ClearStart().Y), new PointH(bigbox.Right + dist, ver.Get_ClearEnd().Y), posrightdown, rights);
                     }
                     else
                     {
-                        DrawDim(new PointH(bigbox.Right + dist, ver.Get_VALLELIAInEnd().Y), new PointH(bigbox.Right + dist, ver.Get_VALLELIAInStart().Y), posrightdown, rights);
+                        DrawDim(new PointH(bigbox.Right + dist, ver.Get_ClearEnd().Y), new PointH(bigbox.Right + dist, ver.Get_ClearStart().Y), posrightdown, rights);
                     }
                 }
             }

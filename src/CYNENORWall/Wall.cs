@@ -20,8 +20,8 @@ namespace CYNENORWall
         private PointH m_endPt = new PointH();
         private float m_width = 240;
         private WallStyle m_wallstyle = new WallStyle();
-        private PointH m_VALLELIAInStart = null;
-        private PointH m_VALLELIAInEnd = null;
+        private PointH m_clearStart = null;
+        private PointH m_clearEnd = null;
 
         public Wall(Scene sc, string name)
             : base(sc, name)
@@ -48,10 +48,10 @@ namespace CYNENORWall
         #region 净长
 
         // 净长：与其他墙相接的一端，沿墙收进那道墙厚度的一半
-        public void VALLELIA_CalWallMinLength()
+        public void CalWallMinLength()
         {
-            m_VALLELIAInStart = PullIn(m_startPt, m_endPt);
-            m_VALLELIAInEnd = PullIn(m_endPt, m_startPt);
+            m_clearStart = PullIn(m_startPt, m_endPt);
+            m_clearEnd = PullIn(m_endPt, m_startPt);
         }
 
         private PointH PullIn(PointH end, PointH other)
@@ -72,14 +72,14 @@ namespace CYNENORWall
             return new PointH(end.X + (other.X - end.X) * half / len, end.Y + (other.Y - end.Y) * half / len);
         }
 
-        public PointH Get_VALLELIAInStart()
+        public PointH Get_ClearStart()
         {
-            return m_VALLELIAInStart;
+            return m_clearStart;
         }
 
-        public PointH Get_VALLELIAInEnd()
+        public PointH Get_ClearEnd()
         {
-            return m_VALLELIAInEnd;
+            return m_clearEnd;
         }
 
         #endregion

@@ -349,13 +349,13 @@ namespace BrileZo.Tests
         {
             Open(Walls + "<object class='Wall' name='墙'><wall start='1000,1000' end='2000,1000' width='120' style='内墙'/></object>");
             List<Wall> walls = Sc.getcurhouse().getWallList(true).Cast<Wall>().ToList();
-            walls.ForEach(w => w.VALLELIA_CalWallMinLength());
-            AssertPt(120, 0, walls[0].Get_VALLELIAInStart());
-            AssertPt(5880, 0, walls[0].Get_VALLELIAInEnd());
-            AssertPt(3000, 120, walls[4].Get_VALLELIAInStart());
-            AssertPt(3000, 3880, walls[4].Get_VALLELIAInEnd());
-            AssertPt(1000, 1000, walls[5].Get_VALLELIAInStart());
-            AssertPt(2000, 1000, walls[5].Get_VALLELIAInEnd());
+            walls.ForEach(w => w.CalWallMinLength());
+            AssertPt(120, 0, walls[0].Get_ClearStart());
+            AssertPt(5880, 0, walls[0].Get_ClearEnd());
+            AssertPt(3000, 120, walls[4].Get_ClearStart());
+            AssertPt(3000, 3880, walls[4].Get_ClearEnd());
+            AssertPt(1000, 1000, walls[5].Get_ClearStart());
+            AssertPt(2000, 1000, walls[5].Get_ClearEnd());
         }
 
         [Fact]
