@@ -731,7 +731,7 @@ namespace BrileZo
                 double wallangle = CalTool.GetLineAngle(wall.getStartpoint(), wall.getEndpoint());
                 if ((wallangle < Math.PI / 4 && wallangle > 0) || (wallangle > Math.PI && wallangle < Math.PI * 3 / 2))
                 {
-                    if (CalTool.GetLengthPtToLine(wall.getStartpoint(), wall.getEndpoint(), (PointF)negleftup) < CalTool.GetLengthPtToLine(wall.getStartpoint(), wall.getEndpoint(), (PointF)posrightdown))
+                    if (CalTool.GetLengthPtToLine(wall.getStartpoint(), wall.getEndpoint(), negleftup) < CalTool.GetLengthPtToLine(wall.getStartpoint(), wall.getEndpoint(), posrightdown))
                     {
                         PointH closePt = CalTool.GetClosePt(wall.getStartpoint(), wall.getEndpoint(), negleftup, true);
                         float len = (float)CalTool.GetLineLength(closePt, negleftup);
@@ -784,7 +784,7 @@ namespace BrileZo
                 }
                 else
                 {
-                    if (CalTool.GetLengthPtToLine(wall.getStartpoint(), wall.getEndpoint(), (PointF)posrightup) < CalTool.GetLengthPtToLine(wall.getStartpoint(), wall.getEndpoint(), (PointF)negleftdown))
+                    if (CalTool.GetLengthPtToLine(wall.getStartpoint(), wall.getEndpoint(), posrightup) < CalTool.GetLengthPtToLine(wall.getStartpoint(), wall.getEndpoint(), negleftdown))
                     {
                         PointH closePt = CalTool.GetClosePt(wall.getStartpoint(), wall.getEndpoint(), posrightup, true);
                         float len = (float)CalTool.GetLineLength(closePt, posrightup);

@@ -417,10 +417,10 @@ namespace BrileZo
                     float p1yd = -(m_dimend1Pt.Y - m_dimstart1Pt.Y) * 10 / m_distance;
                     float p1xd = -(m_dimend1Pt.X - m_dimstart1Pt.X) * 10 / m_distance;
 
-                    m_dimstart2Pt.X = m_dimstart1Pt.X - (float)(p1yd);
-                    m_dimstart2Pt.Y = m_dimstart1Pt.Y + (float)(p1xd);
-                    m_dimend2Pt.X = m_dimend1Pt.X - (float)(p1yd);
-                    m_dimend2Pt.Y = m_dimend1Pt.Y + (float)(p1xd);
+                    m_dimstart2Pt.X = m_dimstart1Pt.X - p1yd;
+                    m_dimstart2Pt.Y = m_dimstart1Pt.Y + p1xd;
+                    m_dimend2Pt.X = m_dimend1Pt.X - p1yd;
+                    m_dimend2Pt.Y = m_dimend1Pt.Y + p1xd;
                     m_linePt1.X = m_dimstart1Pt.X;
                     m_linePt1.Y = m_dimstart1Pt.Y;
                     m_arrowstart1Pt.X = m_linePt1.X;
@@ -430,11 +430,11 @@ namespace BrileZo
                 }
                 else
                 {
-                    m_dimstart2Pt.X = m_dimstart1Pt.X + (m_linePt2.X - m_dimend1Pt.X) * (newDistance + m_TextLineMod) / (float)newDistance;
-                    m_dimstart2Pt.Y = m_dimstart1Pt.Y + (m_linePt2.Y - m_dimend1Pt.Y) * (newDistance + m_TextLineMod) / (float)newDistance;
+                    m_dimstart2Pt.X = m_dimstart1Pt.X + (m_linePt2.X - m_dimend1Pt.X) * (newDistance + m_TextLineMod) / newDistance;
+                    m_dimstart2Pt.Y = m_dimstart1Pt.Y + (m_linePt2.Y - m_dimend1Pt.Y) * (newDistance + m_TextLineMod) / newDistance;
 
-                    m_dimend2Pt.X = m_dimend1Pt.X + (m_linePt2.X - m_dimend1Pt.X) * (newDistance + m_TextLineMod) / (float)newDistance;
-                    m_dimend2Pt.Y = m_dimend1Pt.Y + (m_linePt2.Y - m_dimend1Pt.Y) * (newDistance + m_TextLineMod) / (float)newDistance;
+                    m_dimend2Pt.X = m_dimend1Pt.X + (m_linePt2.X - m_dimend1Pt.X) * (newDistance + m_TextLineMod) / newDistance;
+                    m_dimend2Pt.Y = m_dimend1Pt.Y + (m_linePt2.Y - m_dimend1Pt.Y) * (newDistance + m_TextLineMod) / newDistance;
 
 
                     m_linePt1.X = m_dimstart1Pt.X + (m_linePt2.X - m_dimend1Pt.X);
@@ -502,8 +502,8 @@ namespace BrileZo
             float p1xd = -(endPt.X - startPt.X) * wheight / (m_distance * 2);
 
 
-            PointH temp = new PointH(startPt.X - (float)(p1yd), startPt.Y + (float)(p1xd));
-            PointH temp2 = new PointH(endPt.X - (float)(p1yd), endPt.Y + (float)(p1xd));
+            PointH temp = new PointH(startPt.X - p1yd, startPt.Y + p1xd);
+            PointH temp2 = new PointH(endPt.X - p1yd, endPt.Y + p1xd);
             positionPt = new
                 PointH(temp2.X + (temp2.X - endPt.X) * 2, temp2.Y + (temp2.Y - endPt.Y) * 2);
 
@@ -524,10 +524,10 @@ namespace BrileZo
                     float p1yd2 = -(m_dimend1Pt.Y - m_dimstart1Pt.Y) * 10 / m_distance;
                     float p1xd2 = -(m_dimend1Pt.X - m_dimstart1Pt.X) * 10 / m_distance;
 
-                    m_dimstart2Pt.X = m_dimstart1Pt.X - (float)(p1yd2);
-                    m_dimstart2Pt.Y = m_dimstart1Pt.Y + (float)(p1xd2);
-                    m_dimend2Pt.X = m_dimend1Pt.X - (float)(p1yd2);
-                    m_dimend2Pt.Y = m_dimend1Pt.Y + (float)(p1xd2);
+                    m_dimstart2Pt.X = m_dimstart1Pt.X - p1yd2;
+                    m_dimstart2Pt.Y = m_dimstart1Pt.Y + p1xd2;
+                    m_dimend2Pt.X = m_dimend1Pt.X - p1yd2;
+                    m_dimend2Pt.Y = m_dimend1Pt.Y + p1xd2;
                     m_linePt1.X = m_dimstart1Pt.X;
                     m_linePt1.Y = m_dimstart1Pt.Y;
                     m_arrowstart1Pt.X = m_linePt1.X;
@@ -537,11 +537,11 @@ namespace BrileZo
                 }
                 else
                 {
-                    m_dimstart2Pt.X = m_dimstart1Pt.X + (m_linePt2.X - m_dimend1Pt.X) * (wd + m_TextLineMod) / (float)wd;
-                    m_dimstart2Pt.Y = m_dimstart1Pt.Y + (m_linePt2.Y - m_dimend1Pt.Y) * (wd + m_TextLineMod) / (float)wd;
+                    m_dimstart2Pt.X = m_dimstart1Pt.X + (m_linePt2.X - m_dimend1Pt.X) * (wd + m_TextLineMod) / wd;
+                    m_dimstart2Pt.Y = m_dimstart1Pt.Y + (m_linePt2.Y - m_dimend1Pt.Y) * (wd + m_TextLineMod) / wd;
 
-                    m_dimend2Pt.X = m_dimend1Pt.X + (m_linePt2.X - m_dimend1Pt.X) * (wd + m_TextLineMod) / (float)wd;
-                    m_dimend2Pt.Y = m_dimend1Pt.Y + (m_linePt2.Y - m_dimend1Pt.Y) * (wd + m_TextLineMod) / (float)wd;
+                    m_dimend2Pt.X = m_dimend1Pt.X + (m_linePt2.X - m_dimend1Pt.X) * (wd + m_TextLineMod) / wd;
+                    m_dimend2Pt.Y = m_dimend1Pt.Y + (m_linePt2.Y - m_dimend1Pt.Y) * (wd + m_TextLineMod) / wd;
 
 
                     m_linePt1.X = m_dimstart1Pt.X + (m_linePt2.X - m_dimend1Pt.X);
@@ -611,10 +611,10 @@ namespace BrileZo
                     float p1yd2 = -(m_dimend1Pt.Y - m_dimstart1Pt.Y) * 10 / m_distance;
                     float p1xd2 = -(m_dimend1Pt.X - m_dimstart1Pt.X) * 10 / m_distance;
 
-                    m_dimstart2Pt.X = m_dimstart1Pt.X - (float)(p1yd2);
-                    m_dimstart2Pt.Y = m_dimstart1Pt.Y + (float)(p1xd2);
-                    m_dimend2Pt.X = m_dimend1Pt.X - (float)(p1yd2);
-                    m_dimend2Pt.Y = m_dimend1Pt.Y + (float)(p1xd2);
+                    m_dimstart2Pt.X = m_dimstart1Pt.X - p1yd2;
+                    m_dimstart2Pt.Y = m_dimstart1Pt.Y + p1xd2;
+                    m_dimend2Pt.X = m_dimend1Pt.X - p1yd2;
+                    m_dimend2Pt.Y = m_dimend1Pt.Y + p1xd2;
                     m_linePt1.X = m_dimstart1Pt.X;
                     m_linePt1.Y = m_dimstart1Pt.Y;
                     m_arrowstart1Pt.X = m_linePt1.X;
@@ -624,11 +624,11 @@ namespace BrileZo
                 }
                 else
                 {
-                    m_dimstart2Pt.X = m_dimstart1Pt.X + (m_linePt2.X - m_dimend1Pt.X) * (wd + m_TextLineMod) / (float)wd;
-                    m_dimstart2Pt.Y = m_dimstart1Pt.Y + (m_linePt2.Y - m_dimend1Pt.Y) * (wd + m_TextLineMod) / (float)wd;
+                    m_dimstart2Pt.X = m_dimstart1Pt.X + (m_linePt2.X - m_dimend1Pt.X) * (wd + m_TextLineMod) / wd;
+                    m_dimstart2Pt.Y = m_dimstart1Pt.Y + (m_linePt2.Y - m_dimend1Pt.Y) * (wd + m_TextLineMod) / wd;
 
-                    m_dimend2Pt.X = m_dimend1Pt.X + (m_linePt2.X - m_dimend1Pt.X) * (wd + m_TextLineMod) / (float)wd;
-                    m_dimend2Pt.Y = m_dimend1Pt.Y + (m_linePt2.Y - m_dimend1Pt.Y) * (wd + m_TextLineMod) / (float)wd;
+                    m_dimend2Pt.X = m_dimend1Pt.X + (m_linePt2.X - m_dimend1Pt.X) * (wd + m_TextLineMod) / wd;
+                    m_dimend2Pt.Y = m_dimend1Pt.Y + (m_linePt2.Y - m_dimend1Pt.Y) * (wd + m_TextLineMod) / wd;
 
 
                     m_linePt1.X = m_dimstart1Pt.X + (m_linePt2.X - m_dimend1Pt.X);
