@@ -221,7 +221,6 @@ namespace BrileZo
             }
             else if (strcommand == "clear")
             {
-                House h = m_scene.getcurhouse();
                 foreach (House item in m_scene.getObjList("house"))
                 {
                     item.clearTextLine();
@@ -478,7 +477,6 @@ namespace BrileZo
         public void AutoGenLineTextNeiQiang(House hcurhouse)
         {           
             //删除原有的自动标注
-            List<DrawObject> olddims = hcurhouse.getTextLineList();
             hcurhouse.clearTextLine();
             RectangleF bigbox = hcurhouse.CalAllWallRect();
             float margin = 800;
@@ -633,7 +631,6 @@ namespace BrileZo
         public void AutoGenLineText(House hcurhouse)
         {
             //删除原有的自动标注
-            List<DrawObject> olddims = hcurhouse.getTextLineList();
             hcurhouse.clearTextLine();
             RectangleF bigbox = hcurhouse.CalAllWallRect();
             float margin = 800;
@@ -914,7 +911,6 @@ namespace BrileZo
 
             line.startPt = new PointH(startPt.X, startPt.Y);
             line.endPt = new PointH(endPt.X, endPt.Y);
-            float linelength = (float)CalTool.GetLineLength(line.startPt, line.endPt);
             line.positionPt = new PointH(positionPt.X, positionPt.Y);
             bool uniq = true;
             foreach (DrawObject ob in m_scene.getcurhouse().getObjList(Object_Type.Dimensions))
@@ -1028,7 +1024,6 @@ namespace BrileZo
             PointH cp = CalTool.GetClosePt(startPt, endPt, pos, true);
             PointH p = new PointH(pos.X + pos.X - cp.X, pos.Y + pos.Y - cp.Y);
             line.positionPt = new PointH(p.X, p.Y);
-            float linelength = (float)CalTool.GetLineLength(line.startPt, line.endPt);
             bool uniq = true;
             foreach (DrawObject ob in m_scene.getcurhouse().getObjList(Object_Type.Dimensions))
             {

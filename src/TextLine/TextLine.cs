@@ -181,15 +181,12 @@ namespace BrileZo
                 path1ps[3] = new PointF(m_arrowstart1Pt.X + w, m_arrowstart1Pt.Y + w);
                 path1.AddLines(path1ps);
 
-                Region region1 = new Region(path1);
-
                 GraphicsPath path2 = new GraphicsPath();
                 path1ps[0] = new PointF(m_dimstart1Pt.X - w, m_dimstart1Pt.Y - w);
                 path1ps[1] = new PointF(m_dimstart2Pt.X - w, m_dimstart2Pt.Y - w);
                 path1ps[2] = new PointF(m_dimstart2Pt.X + w, m_dimstart2Pt.Y + w);
                 path1ps[3] = new PointF(m_dimstart1Pt.X + w, m_dimstart1Pt.Y + w);
                 path2.AddLines(path1ps);
-                Region region2 = new Region(path2);
 
                 GraphicsPath path3 = new GraphicsPath();
                 path1ps[0] = new PointF(m_dimend1Pt.X - w, m_dimend1Pt.Y - w);
@@ -197,7 +194,6 @@ namespace BrileZo
                 path1ps[2] = new PointF(m_dimend2Pt.X + w, m_dimend2Pt.Y + w);
                 path1ps[3] = new PointF(m_dimend1Pt.X + w, m_dimend1Pt.Y + w);
                 path3.AddLines(path1ps);
-                Region region3 = new Region(path3);
                 if (path1.IsVisible(p) || path2.IsVisible(p) || path3.IsVisible(p))
                 {
                     hit.m_hitstate = HIT_STATE.HIT_SIDE;
@@ -347,7 +343,6 @@ namespace BrileZo
         private void drawarrow(PointH startPt, PointH endPt, float mSize, float angle, Color linecolor)
         {
             #region
-            PointF a;
             PointF b;
             PointF c;
 
@@ -356,7 +351,6 @@ namespace BrileZo
                 angle = angle - 360;
             }
 
-            a = new PointF(startPt.X + mSize * (float)(Math.Cos(angle * Math.PI / (360))), startPt.Y - mSize * (float)(Math.Sin(angle * Math.PI / (360))));
             mSize = (float)Math.Pow(2, 0.5) * mSize;
 
             b = new PointF(startPt.X + mSize * (float)(Math.Cos((angle + 30) * Math.PI / (180))), startPt.Y - mSize * (float)(Math.Sin((angle + 30) * Math.PI / (180))));
@@ -379,7 +373,6 @@ namespace BrileZo
             }
 
             PointF e1, e2;
-            a = new PointF(endPt.X + mSize * (float)(Math.Cos(angle * Math.PI / (360))), startPt.Y - mSize * (float)(Math.Sin(angle * Math.PI / (360))));
             e1 = new PointF(endPt.X + mSize * (float)(Math.Cos((angle + 30) * Math.PI / (180))), endPt.Y - mSize * (float)(Math.Sin((angle + 30) * Math.PI / (180))));
             e2 = new PointF(endPt.X + mSize * (float)(Math.Cos((angle - 30) * Math.PI / (180))), endPt.Y - mSize * (float)(Math.Sin((angle - 30) * Math.PI / (180))));
 
@@ -402,10 +395,7 @@ namespace BrileZo
             #region 计算尺寸标注起点 dimend1Pt，并修改 dimend2Pt
 
             PointH cPt = CalTool.GetClosePt(m_dimstart1Pt, m_dimend1Pt, m_positionPt, true);
-            PointH temppt = new PointH();
-            temppt.X = m_dimend1Pt.X + (m_positionPt.X - cPt.X);
-            temppt.Y = m_dimend1Pt.Y + (m_positionPt.Y - cPt.Y);
-            m_linePt2 = temppt.Clone();
+            m_linePt2 = new PointH(m_dimend1Pt.X + (m_positionPt.X - cPt.X), m_dimend1Pt.Y + (m_positionPt.Y - cPt.Y));
 
             float newDistance = CalTool.GetLengthPtToLine(m_dimstart1Pt, m_dimend1Pt, m_linePt2);
 
@@ -452,21 +442,19 @@ namespace BrileZo
                 m_arrowend2Pt.X = m_textPt.X;
                 m_arrowend2Pt.Y = m_textPt.Y;
 
-                float distance = m_distance;
                 if (this.AutoTextString == 1)
                 {
                     this.m_text = this.CustomText;
                 }
                 else
                 {
-                    m_text = String.Format("{0:F0}", distance);
+                    m_text = String.Format("{0:F0}", m_distance);
                 }
 
                 m_font = m_scene.getsysteminfo().m_FrameStyle.m_TextLineFont;
 
-                SizeF size = new SizeF();
                 m_g = m_scene.getWinGraphics();
-                size = m_g.MeasureString(m_text, m_font);
+                SizeF size = m_g.MeasureString(m_text, m_font);
                 m_g.Dispose();
 
                 #region The Arrow已经转换成尺寸线2013年8月23日
@@ -502,7 +490,6 @@ namespace BrileZo
             float p1xd = -(endPt.X - startPt.X) * wheight / (m_distance * 2);
 
 
-            PointH temp = new PointH(startPt.X - p1yd, startPt.Y + p1xd);
             PointH temp2 = new PointH(endPt.X - p1yd, endPt.Y + p1xd);
             positionPt = new
                 PointH(temp2.X + (temp2.X - endPt.X) * 2, temp2.Y + (temp2.Y - endPt.Y) * 2);
@@ -510,10 +497,7 @@ namespace BrileZo
             #region 计算尺寸标注起点 dimend1Pt，并修改 dimend2Pt
 
             PointH cPt = CalTool.GetClosePt(m_dimstart1Pt, m_dimend1Pt, m_positionPt, true);
-            PointH temppt = new PointH();
-            temppt.X = m_dimend1Pt.X + (m_positionPt.X - cPt.X);
-            temppt.Y = m_dimend1Pt.Y + (m_positionPt.Y - cPt.Y);
-            m_linePt2 = temppt.Clone();
+            m_linePt2 = new PointH(m_dimend1Pt.X + (m_positionPt.X - cPt.X), m_dimend1Pt.Y + (m_positionPt.Y - cPt.Y));
 
             float wd = CalTool.GetLengthPtToLine(m_dimstart1Pt, m_dimend1Pt, m_linePt2);
             if (m_distance >= 0.0001 || m_distance <= -0.0001)
@@ -559,21 +543,19 @@ namespace BrileZo
                 m_arrowend2Pt.X = m_textPt.X;
                 m_arrowend2Pt.Y = m_textPt.Y;
 
-                float distance = m_distance;
                 if (this.AutoTextString == 1)
                 {
                     this.m_text = this.CustomText;
                 }
                 else
                 {
-                    m_text = String.Format("{0:F0}", distance);
+                    m_text = String.Format("{0:F0}", m_distance);
                 }
 
                 m_font = m_scene.getsysteminfo().m_FrameStyle.m_TextLineFont;
 
-                SizeF size = new SizeF();
                 m_g = m_scene.getWinGraphics();
-                size = m_g.MeasureString(m_text, m_font);
+                SizeF size = m_g.MeasureString(m_text, m_font);
                 m_g.Dispose();
 
                 #region The Arrow
@@ -596,10 +578,7 @@ namespace BrileZo
             #region 计算尺寸标注起点 dimend1Pt，并修改 dimend2Pt
 
             PointH cPt = CalTool.GetClosePt(m_dimstart1Pt, m_dimend1Pt, m_positionPt, true);
-            PointH temppt = new PointH();
-            temppt.X = m_dimend1Pt.X + (m_positionPt.X - cPt.X);
-            temppt.Y = m_dimend1Pt.Y + (m_positionPt.Y - cPt.Y);
-            m_linePt2 = temppt.Clone();
+            m_linePt2 = new PointH(m_dimend1Pt.X + (m_positionPt.X - cPt.X), m_dimend1Pt.Y + (m_positionPt.Y - cPt.Y));
 
             float wd = CalTool.GetLengthPtToLine(m_dimstart1Pt, m_dimend1Pt, m_linePt2);
 
@@ -646,21 +625,19 @@ namespace BrileZo
                 m_arrowend2Pt.X = m_textPt.X;
                 m_arrowend2Pt.Y = m_textPt.Y;
 
-                float distance = m_distance;
                 if (this.AutoTextString == 1)
                 {
                     this.m_text = this.CustomText;
                 }
                 else
                 {
-                    m_text = String.Format("{0:F0}", distance);
+                    m_text = String.Format("{0:F0}", m_distance);
                 }
 
                 m_font = m_scene.getsysteminfo().m_FrameStyle.m_TextLineFont;
 
-                SizeF size = new SizeF();
                 Graphics cg = m_scene.getWinGraphics();
-                size = cg.MeasureString(m_text, m_font);
+                SizeF size = cg.MeasureString(m_text, m_font);
                 cg.Dispose();
 
                 #region The Arrow已经转换成尺寸线2013年8月23日
