@@ -247,7 +247,6 @@ namespace BrileZo
 
         public void draw(Graphics g)
         {
-            #region 32
             if (g == null)
                 return;
             m_g = g;
@@ -334,7 +333,6 @@ namespace BrileZo
                 drawarrow(m_arrowstart1Pt, m_arrowstart2Pt, m_arrowSize, m_rotation, linecolor);
             }
         }
-        #endregion
         private void inDraw()
         {
             draw(m_g);
