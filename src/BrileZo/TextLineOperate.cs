@@ -738,8 +738,8 @@ namespace BrileZo
                         }
                         PointH orgPt2 = new PointH
                        (
-                           closePt.X + (negleftup.X - closePt.X) * 800 / len,
-                           closePt.Y + (negleftup.Y - closePt.Y) * 800 / len
+                           closePt.X + (negleftup.X - closePt.X) * margin / len,
+                           closePt.Y + (negleftup.Y - closePt.Y) * margin / len
                        );
                         PointH posPt2 = new PointH
                         (
@@ -763,8 +763,8 @@ namespace BrileZo
                         }
                         PointH orgPt2 = new PointH
                        (
-                           closePt.X + (posrightdown.X - closePt.X) * 800 / len,
-                           closePt.Y + (posrightdown.Y - closePt.Y) * 800 / len
+                           closePt.X + (posrightdown.X - closePt.X) * margin / len,
+                           closePt.Y + (posrightdown.Y - closePt.Y) * margin / len
                        );
                         PointH posPt2 = new PointH
                         (
@@ -791,8 +791,8 @@ namespace BrileZo
                         }
                         PointH orgPt2 = new PointH
                        (
-                           closePt.X + (posrightup.X - closePt.X) * 800 / len,
-                           closePt.Y + (posrightup.Y - closePt.Y) * 800 / len
+                           closePt.X + (posrightup.X - closePt.X) * margin / len,
+                           closePt.Y + (posrightup.Y - closePt.Y) * margin / len
                        );
                         PointH posPt2 = new PointH
                         (
@@ -816,8 +816,8 @@ namespace BrileZo
                         }
                         PointH orgPt2 = new PointH
                        (
-                           closePt.X + (negleftdown.X - closePt.X) * 800 / len,
-                           closePt.Y + (negleftdown.Y - closePt.Y) * 800 / len
+                           closePt.X + (negleftdown.X - closePt.X) * margin / len,
+                           closePt.Y + (negleftdown.Y - closePt.Y) * margin / len
                        );
                         PointH posPt2 = new PointH
                         (
